@@ -41,6 +41,11 @@ namespace GameCube
         private long _CompressedSize;
         private string _compressedImagePath;
 
+        /// <summary>
+        /// Where the image starts inside the file at ImagePath
+        /// </summary>
+        private long _Offset;
+
         #endregion Fields 
 
         #region Constructors (1) 
@@ -82,6 +87,14 @@ namespace GameCube
         {
             get { return _ImagePath; }
             set { _ImagePath = value; }
+        }
+        /// <summary>
+        /// Gets or sets where the image starts inside ImagePath, 0 for a plain image
+        /// </summary>
+        public long Offset
+        {
+            get { return _Offset; }
+            set { _Offset = value; }
         }
         /// <summary>
         /// The size in bytes of the iso
@@ -143,12 +156,11 @@ namespace GameCube
         }
 
         /// <summary>
-        /// Equal entries can return different hash codes here, so hashed collections may not see
-        /// two entries with the same path as duplicates.
+        /// Follows ImagePath, which Equals compares, so equal entries hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ImagePath == null ? 0 : ImagePath.GetHashCode();
         }
 
         #endregion Methods 
