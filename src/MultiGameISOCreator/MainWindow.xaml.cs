@@ -1,8 +1,13 @@
 namespace MultiGameISOCreator
 {
+    using System;
+    using System.Threading;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
+    using GameCube;
+    using GameCube.ISO;
+    using Microsoft.Win32;
 
     /// <summary>
     /// Interaction logic for MainWindow.xaml.
@@ -120,6 +125,45 @@ namespace MultiGameISOCreator
         private void menuAbout_Click(object sender, RoutedEventArgs e)
         {
             new AboutWindow { Owner = this }.ShowDialog();
+        }
+
+        /// <summary>
+        /// Checks a chosen image: AnalyseWindow shows the progress while every file of its file
+        /// table is checked to lie inside the image, then the result.
+        /// </summary>
+        /// <param name="sender">Event sender.</param>
+        /// <param name="e">Event arguments.</param>
+        private void menuImageCheck_Click(object sender, RoutedEventArgs e)
+        {
+            OpenFileDialog dialog = new OpenFileDialog();
+            dialog.Filter = "GameCube images (*.iso;*.gcm)|*.iso;*.gcm|All files (*.*)|*.*";
+            if (dialog.ShowDialog(this) != true)
+            {
+                return;
+            }
+
+            AnalyseWindow window = new AnalyseWindow { Owner = this };
+            string imagePath = dialog.FileName;
+            Thread thread = new Thread(delegate()
+            {
+                string result;
+                try
+                {
+                    result = string.Join(Environment.NewLine, GameCubeISOReader.CheckImage(imagePath, delegate(object Sender, ReportProgressArgs args)
+                    {
+                        window.Dispatcher.BeginInvoke(new Action(delegate { window.infoLabel.Text = args.Message; window.progressBar.Value = args.Progress; }));
+                    }));
+                }
+                catch (Exception ex)
+                {
+                    result = ex.Message;
+                }
+
+                window.Dispatcher.BeginInvoke(new Action(delegate { window.infoLabel.Text = result; window.progressBar.Value = 100; }));
+            });
+            thread.IsBackground = true;
+            thread.Start();
+            window.ShowDialog();
         }
         #endregion
     }
