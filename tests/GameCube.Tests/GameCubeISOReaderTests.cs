@@ -48,7 +48,7 @@ namespace GameCube.Tests
                 Assert.Equal(2, index);
                 Assert.Equal(FST_Result.FST_NOTDIR, reader.Search("opening.bnr/x", out index));
                 Assert.Equal(1, index);
-                Assert.Equal(FST_Result.FST_INVALIDENTRY, reader.Search("files/opening.bnr", out index));
+                Assert.Equal(FST_Result.FST_INVALIDENTRY, reader.Search("a.bin", out index));
             }
         }
 
