@@ -141,7 +141,7 @@ namespace GameCube.ISO
 
         #endregion Properties
 
-        #region Methods (13)
+        #region Methods (15)
 
         // Public Methods (6)
 
@@ -264,14 +264,7 @@ namespace GameCube.ISO
         /// file that does not</returns>
         public static List<string> CheckImage(string imagePath, ReportProgressHandler progress)
         {
-            List<ISOEntry> games = ListGames(imagePath);
-            if (games == null)
-            {
-                using (GameCubeISOReader reader = new GameCubeISOReader(imagePath, 0))
-                {
-                    games = new List<ISOEntry> { reader.CreateEntry() };
-                }
-            }
+            List<ISOEntry> games = ListGames(imagePath) ?? new List<ISOEntry> { new ISOEntry { ImagePath = imagePath, Size = new FileInfo(imagePath).Length } };
 
             List<string> results = new List<string>();
             foreach (ISOEntry game in games)
