@@ -11,12 +11,17 @@ namespace GameCube.ISO
     /// </summary>
     public class GameCubeISOWriter
     {
-        #region Fields (4)
+        #region Fields (5)
 
         /// <summary>
         /// The image to compress
         /// </summary>
         private readonly ISOEntry _Entry;
+
+        /// <summary>
+        /// The copy buffer, one for all the copies of a write
+        /// </summary>
+        private readonly byte[] _Buffer = new byte[0x100000];
 
         /// <summary>
         /// Set by Cancel, read by the writing thread
@@ -161,7 +166,6 @@ namespace GameCube.ISO
         /// <exception cref="EndOfStreamException">The source ends before.</exception>
         protected void Copy(Stream source, long position, Stream output, long length, string message)
         {
-            byte[] buffer = new byte[0x100000];
             source.Position = position;
             do
             {
@@ -170,13 +174,13 @@ namespace GameCube.ISO
                     throw new OperationCanceledException();
                 }
 
-                int read = source.Read(buffer, 0, (int)Math.Min(buffer.Length, length));
+                int read = source.Read(this._Buffer, 0, (int)Math.Min(this._Buffer.Length, length));
                 if (read <= 0 && length > 0)
                 {
                     throw new EndOfStreamException(string.Format("The source of {0} ends before 0x{1:X} more bytes.", message, length));
                 }
 
-                output.Write(buffer, 0, read);
+                output.Write(this._Buffer, 0, read);
                 length -= read;
                 this._Written += read;
                 this.OnReport(this.ReportProgress, new ReportProgressArgs(message, (int)(this._Written * 100 / Math.Max(this._Total, 1))));
