@@ -57,8 +57,8 @@ namespace MultiGameISOCreator
             thread.IsBackground = true;
             thread.Start();
 
-            // Blocks until a report handler sets DialogResult; closing the window another way
-            // leaves it unset and Value would throw.
+            // Blocks until a report handler sets DialogResult; Window_Closing keeps the window
+            // open until then.
             return this.ShowDialog().Value;
         }
 
@@ -168,6 +168,19 @@ namespace MultiGameISOCreator
             // Only asks the writer to stop; the dialog closes when the writer reports the cancel
             // error.
             this._ISOWriter.Cancel();
+        }
+
+        /// <summary>
+        /// A close by the user while the writer runs only asks the writer to stop, as Cancel
+        /// does; the window closes when the writer reports the cancel.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (this.DialogResult == null)
+            {
+                e.Cancel = true;
+                this._ISOWriter.Cancel();
+            }
         }
 
         private void OnCompleted(EventArgs e)

@@ -30,6 +30,11 @@ namespace MultiGameISOCreator
 
         private string _destinationImagePath;
 
+        /// <summary>
+        /// Set once the writer has reported its end or error, so the window may close.
+        /// </summary>
+        private bool _isFinished;
+
         public CreateProgressWindow()
         {
             InitializeComponent();
@@ -106,6 +111,7 @@ namespace MultiGameISOCreator
                 // Subscribers are told before the window closes, while it is still a valid owner
                 // for any follow-up UI.
                 this.OnCompleted(new EventArgs());
+                this._isFinished = true;
                 Close();
             }
             else
@@ -153,6 +159,7 @@ namespace MultiGameISOCreator
                 else
                     MessageBox.Show(this, e.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 
+                this._isFinished = true;
                 Close();
             }
             else
@@ -166,6 +173,19 @@ namespace MultiGameISOCreator
             // This only asks the writer to stop; the window closes when the writer sends its error
             // report back.
             this._multiGameWriter.Cancel();
+        }
+
+        /// <summary>
+        /// A close by the user while the writer runs only asks the writer to stop, as Cancel
+        /// does; the window closes when the writer reports the cancel.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (!this._isFinished)
+            {
+                e.Cancel = true;
+                this._multiGameWriter.Cancel();
+            }
         }
 
         private void OnCompleted(EventArgs e)

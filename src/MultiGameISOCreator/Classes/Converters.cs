@@ -54,8 +54,10 @@ namespace MultiGameISOCreator.Classes
             Bitmap bitmap = value as Bitmap;
             if (bitmap == null) return null;
             // GetHbitmap creates a new GDI bitmap on each call, and WPF copies the pixels into its
-            // own BitmapSource.
-            BitmapSource bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            // own BitmapSource, so the GDI bitmap is deleted once copied.
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            BitmapSource bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            Win32.NativeMethods.DeleteObject(hBitmap);
             return bitmapSource;
         }
 
