@@ -62,7 +62,7 @@ using System.Windows.Media.Animation;
             // percentage.
             if (progressAngle == 0)
             {
-                ((PathGeometry)fPath.Data).Figures.Clear();
+                pathGeometry.Figures.Clear();
                 return;
             }
 
@@ -129,9 +129,9 @@ using System.Windows.Media.Animation;
             {
                 // A full circle cannot be drawn with an arc whose start and end meet, so at 360 or
                 // more two ellipses are used and the ring turns red.
-                EllipseGeometry outerCircle = new EllipseGeometry(mid, 22, 22);
+                EllipseGeometry outerCircle = new EllipseGeometry(mid, outerCircleRadiusX, outerCircleRadiusY);
                 pathGeometry.AddGeometry(outerCircle);
-                EllipseGeometry innerCircle = new EllipseGeometry(mid, 6.5, 6.5);
+                EllipseGeometry innerCircle = new EllipseGeometry(mid, innerCircleRadius, innerCircleRadius);
                 pathGeometry.AddGeometry(innerCircle);
 
                 this.fPath.Fill = new SolidColorBrush(Color.FromArgb(70, 255, 34, 0));
