@@ -30,12 +30,12 @@ namespace MultiGameISOCreator.Classes
         {
             // A null value throws here, so the binding source must always supply a string.
             string source = value.ToString();
-            // Create source.
-            System.Uri source_ = new System.Uri(source, System.UriKind.RelativeOrAbsolute);
+            // Create the uri.
+            System.Uri uri = new System.Uri(source, System.UriKind.RelativeOrAbsolute);
             // The frame is loaded from the URI, which may be relative or absolute; a missing file
             // or an unsupported format throws during conversion.
-            BitmapFrame frame = BitmapFrame.Create(source_);
-            return  frame;
+            BitmapFrame frame = BitmapFrame.Create(uri);
+            return frame;
 
         }
 
