@@ -14,17 +14,17 @@ namespace GameCube
 		
 		public int R()
 		{
-			return (((Value) & 31) * 255 / 31);
+			return (Value & 31) * 255 / 31;
 		}
 		
 		public int G()
 		{
-			return (((Value >> (5)) & 31) * 255 / 31);
+			return ((Value >> 5) & 31) * 255 / 31;
 		}
 		
 		public int B()
 		{
-			return (((Value >> (10)) & 31) * 255 / 31);
+			return ((Value >> 10) & 31) * 255 / 31;
 		}
 		
 		public int A()
@@ -47,22 +47,22 @@ namespace GameCube
 		
 		public int R()
 		{
-			return (((Value) & 15) * 255 / 15);
+			return (Value & 15) * 255 / 15;
 		}
 		
 		public int G()
 		{
-			return (((Value >> (4)) & 15) * 255 / 15);
+			return ((Value >> 4) & 15) * 255 / 15;
 		}
 		
 		public int B()
 		{
-			return (((Value >> (8)) & 15) * 255 / 15);
+			return ((Value >> 8) & 15) * 255 / 15;
 		}
 		
 		public int A()
 		{
-			return (((Value >> (12)) & 7) * 255 / 7);
+			return ((Value >> 12) & 7) * 255 / 7;
 		}
 		
 	}
